@@ -25,14 +25,10 @@ public class DoorSwing : MonoBehaviour
     public virtual void OnTriggerEnter(Collider other)
     {
         targetValue = AngleY;
-        // Entering restarts from closed, and leaving restarts from fully open, even when the door
-        // was midway.
-        currentValue = 0;
     }
     
     public virtual void OnTriggerExit(Collider other)
     {
-        currentValue = AngleY;
         targetValue = 0;
     }
 }

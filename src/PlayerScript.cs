@@ -38,20 +38,20 @@ public class PlayerScript : MonoBehaviour
     }
 	
     /// <summary>
-    /// Runs every 5 seconds once the flashlight is picked up; each call drains 2 points before the
-    /// range check, so the value keeps falling below zero even after the light stops updating.
+    /// Runs every 5 seconds once the flashlight is picked up; each call drains 2 points down to zero,
+    /// so a negative battery keeps its meaning.
     /// </summary>
     public virtual void controlBattery()
     {
-        battery -= 2;
+        if (battery > 0)
+            battery -= 2;
         // Above 100 the light is left as it is, so battery surplus from pickups drains first
         // without changing brightness.
         if (battery > 100 || battery < 0)
             return;    
             
-        // Integer math: 100 gives 8, 50 gives 4, 12 gives 0, so the light goes dark before the
-        // battery reaches zero.
-        light1.GetComponent<Light>().intensity = battery * 8 / 100;
+        // In proportion: 100 gives 8, 50 gives 4, 12 gives 0.96.
+        light1.GetComponent<Light>().intensity = battery * 8 / 100f;
     }
 
     /// <summary>
@@ -318,8 +318,8 @@ public class PlayerScript : MonoBehaviour
 	{
 	    message = m;
 	    showMessage = true;
-	    // Each message clears after 4 seconds; a newer message does not cancel an older pending
-	    // hide, so it may vanish sooner.
+	    // Each message clears after 4 seconds; a newer message cancels an older pending hide.
+	    CancelInvoke("HideMessage");
 	    Invoke("HideMessage", 4.0f);
 	}
 	

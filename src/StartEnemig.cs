@@ -34,8 +34,8 @@ public class StartEnemig : MonoBehaviour
 	
     public virtual void changeProbability()
     {
-        // Drops 55 percent each time, rounding down: 50 becomes 28, then 16, then 9.
-        int d = probability * 55 / 100;
+        // Keeps 55 percent each time, rounding up: 50 becomes 28, then 16, then 9.
+        int d = probability * 45 / 100;
         probability -= d;
     }
     
@@ -43,8 +43,8 @@ public class StartEnemig : MonoBehaviour
     {
         int a = UnityEngine.Random.Range(0,100);
 
-        // Range(0,100) returns 0 to 99, so a chance of 0 still fires on a roll of 0.
-        if (a <= probability && (!enemigo.gameObject.activeInHierarchy))
+        // Range(0,100) returns 0 to 99, so a chance of N fires N times in a hundred.
+        if (a < probability && (!enemigo.gameObject.activeInHierarchy))
         {
             
             // The first appearance always uses the main spawn point; later ones choose the second
