@@ -23,7 +23,7 @@ public class Scene
             Console.Write(scene.Run(line));
     }
 
-    public Scene()
+    public Scene(int chance = 50)
     {
         Engine.Reset();
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
@@ -60,7 +60,7 @@ public class Scene
         labels["zone"] = Add("MonsterZone", 30, 5);
         labels["zone"].AddComponent<Renderer>();
         var zone = labels["zone"].AddComponent<StartEnemig>();
-        zone.probability = 50;
+        zone.probability = chance;
         zone.aparece = Add("Spawn1", 33, 5).transform;
         zone.aparece.gameObject.AddComponent<Renderer>();
         zone.aparece1 = Add("Spawn2", 36, 5).transform;
