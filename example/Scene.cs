@@ -118,15 +118,15 @@ public class Scene
     {
         if (words.Length == 0)
             return;
-        if (words.Length != 2 || !new[] { "goto", "click", "enter", "leave", "touch", "wait" }.Contains(words[0]))
+        double seconds = 0;
+        if (words.Length != 2 || !new[] { "goto", "click", "enter", "leave", "touch", "wait" }.Contains(words[0]) ||
+            words[0] == "wait" && !double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
         {
             Console.WriteLine("unknown command: " + string.Join(" ", words));
             return;
         }
         if (words[0] == "wait")
         {
-            if (!double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double seconds))
-                Console.WriteLine("unknown command: wait " + words[1]);
             for (int i = (int)Math.Round(seconds / FrameLength); i > 0; i--)
                 Engine.Frame(FrameLength);
             return;

@@ -240,8 +240,8 @@ namespace UnityEngine
             foreach (var c in Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Collider>()).Where(c => c))
             {
                 Vector3 v = c.transform.position - ray.origin;
-                float along = Vector3.Dot(v, ray.direction), across = Vector3.Dot(v, v) - along * along;
-                if (Vector3.Dot(v, v) <= 0.25f || across > 0.25f)
+                float far = Vector3.Dot(v, v), along = Vector3.Dot(v, ray.direction), across = far - along * along;
+                if (far <= 0.25f || across > 0.25f)
                     continue;
                 float enter = along - (float)Math.Sqrt(0.25f - across);
                 if (enter >= 0 && enter <= nearest)
