@@ -143,7 +143,7 @@ public class PlayerScript : MonoBehaviour
 				        hit.collider.gameObject.tag = "DoorOpen";
 		                checkAngle();
 		                if(audioOpen)
-		                    AudioSource.PlayClipAtPoint(audioOpen, (Vector3) Vector2.zero);
+		                    AudioSource.PlayClipAtPoint(audioOpen, hit.collider.gameObject.transform.position);
 		                // The exit door swings open for two seconds before the winning camera
 		                // takes over.
 		                Invoke("winner", 2.0f);
@@ -160,7 +160,7 @@ public class PlayerScript : MonoBehaviour
 			                    if ( key == hit.collider.gameObject.name)
 			                    {
 			                        if(audioOpen)
-			                            AudioSource.PlayClipAtPoint(audioOpen, (Vector3) Vector2.zero);
+			                            AudioSource.PlayClipAtPoint(audioOpen, hit.collider.gameObject.transform.position);
 			                        
 			                	    open = true; 
 					                door = hit.collider.gameObject.transform.parent;
@@ -173,7 +173,7 @@ public class PlayerScript : MonoBehaviour
 			                }
 			                       
 			                if (audioLook)
-			                    AudioSource.PlayClipAtPoint(audioLook, (Vector3) Vector2.zero);
+			                    AudioSource.PlayClipAtPoint(audioLook, hit.collider.gameObject.transform.position);
     			           
     			            setMessage("The door is closed");
     			            return;
@@ -181,7 +181,7 @@ public class PlayerScript : MonoBehaviour
 			            else
 			            {
 			                if(audioOpen)
-			                    AudioSource.PlayClipAtPoint(audioOpen, (Vector3) Vector2.zero);
+			                    AudioSource.PlayClipAtPoint(audioOpen, hit.collider.gameObject.transform.position);
 			                
 			        	    open = true; 
 					        door = hit.collider.gameObject.transform.parent;
