@@ -323,14 +323,6 @@ namespace UnityEngine
         public static Quaternion identity;
     }
 
-    public struct Vector2
-    {
-        public float x, y;
-        public static Vector2 zero;
-
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-    }
-
     public struct Vector3
     {
         public float x, y, z;
