@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
-using UnityScript.Lang;
 
 /// <summary>
 /// Trigger zone that may show the monster at one of two spawn points and lowers its own chance
@@ -15,10 +13,10 @@ public class StartEnemig : MonoBehaviour
     public Transform enemigo;
     public int probability = 0;
     /// <summary>
-    /// Kept boxed to compare against and restore the starting chance.
+    /// Kept to compare against and restore the starting chance.
     /// </summary>
-    private object initProbability;
-    private object initPosition;
+    private int initProbability;
+    private Vector3 initPosition;
 
     public virtual void Start () 
     {
@@ -49,7 +47,7 @@ public class StartEnemig : MonoBehaviour
             
             // The first appearance always uses the main spawn point; later ones choose the second
             // point for rolls above 40.
-            if(RuntimeServices.EqualityOperator(probability,initProbability) || (!aparece1))
+            if(probability == initProbability || (!aparece1))
             {
                 enemigo.position = aparece.position;
                 enemigo.gameObject.SetActive(true);
@@ -78,13 +76,13 @@ public class StartEnemig : MonoBehaviour
             changeProbability();
         }
         else if(!(enemigo.gameObject.activeInHierarchy) && probability < 8)
-                probability = (RuntimeServices.UnboxInt32(initProbability));
+                probability = initProbability;
     }
 	
 	public virtual void hideEnemy()
 	{
 	    enemigo.gameObject.SetActive(false);
-	    enemigo.position = ((Vector3) initPosition);
+	    enemigo.position = initPosition;
 	    
         AudioSource enemigoSource = (AudioSource) enemigo.GetComponent("AudioSource");
         enemigoSource.Stop();
