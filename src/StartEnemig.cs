@@ -65,10 +65,10 @@ public class StartEnemig : MonoBehaviour
                     enemigo.gameObject.SetActive(true);
                 }
             }
-            AudioSource enemigoSource = (AudioSource) enemigo.GetComponent("AudioSource");
+            AudioSource enemigoSource = enemigo.GetComponent<AudioSource>();
             enemigoSource.Play();
 
-            AudioSource playerSource = (AudioSource) GameObject.Find("Player").GetComponent("AudioSource");
+            AudioSource playerSource = GameObject.Find("Player").GetComponent<AudioSource>();
             playerSource.Stop();
             
             // The monster hides itself after 30 seconds and the player's sound resumes.
@@ -84,14 +84,14 @@ public class StartEnemig : MonoBehaviour
 	    enemigo.gameObject.SetActive(false);
 	    enemigo.position = initPosition;
 	    
-        AudioSource enemigoSource = (AudioSource) enemigo.GetComponent("AudioSource");
+        AudioSource enemigoSource = enemigo.GetComponent<AudioSource>();
         enemigoSource.Stop();
         
         GameObject player = GameObject.Find("Player");
         
         if(player != null)
         {
-            AudioSource playerSource = (AudioSource) player.GetComponent("AudioSource");
+            AudioSource playerSource = player.GetComponent<AudioSource>();
             
             if(playerSource != null)
                 playerSource.Play();

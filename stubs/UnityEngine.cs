@@ -106,8 +106,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
-
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
         public void SendMessage(string method, object value = null)
@@ -137,8 +135,6 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-
-        public Component GetComponent(string type) => gameObject.GetComponent(type);
     }
 
     public class Behaviour : Component
