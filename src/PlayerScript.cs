@@ -124,7 +124,7 @@ public class PlayerScript : MonoBehaviour
 	    if (Input.GetMouseButtonDown(0)) 
 	    {
 	        // Returns without a hit when no main camera exists, since the ray cannot be built.
-	        object ray = null;
+	        Ray ray;
             try {
                 ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             }
@@ -133,7 +133,7 @@ public class PlayerScript : MonoBehaviour
                  }
             RaycastHit hit = new RaycastHit();
             // The 1.0 unit range means the player must stand close to an object to use it.
-            if (Physics.Raycast((Ray)ray, out hit, 1.0f))
+            if (Physics.Raycast(ray, out hit, 1.0f))
             {
 			        if(hit.collider.gameObject.tag == "DoorExit")
 			        {
