@@ -213,7 +213,7 @@ public class PlayerScript : MonoBehaviour
 				        s.y *= 0.2f;
 				        hit.collider.gameObject.transform.localScale = s;
 				
-				        hit.collider.gameObject.transform.localPosition = new Vector3(0,0,0);
+				        hit.collider.gameObject.transform.localPosition = Vector3.zero;
 				        collectObject = hit.collider.gameObject.transform;
 				        Invoke("DestroyNow", 4);
 			        }
@@ -242,7 +242,7 @@ public class PlayerScript : MonoBehaviour
 				        s.y *= 0.2f;
 				        hit.collider.gameObject.transform.localScale = s;
 				
-				        hit.collider.gameObject.transform.localPosition = new Vector3(0,0,0);
+				        hit.collider.gameObject.transform.localPosition = Vector3.zero;
 				        collectObject = hit.collider.gameObject.transform;
 				        Invoke("DestroyNow", 4);
 			        }
@@ -277,7 +277,7 @@ public class PlayerScript : MonoBehaviour
 				        s.z *= 0.5f;
 				        hit.collider.gameObject.transform.localScale = s;
 				
-				        hit.collider.gameObject.transform.localPosition = new Vector3(0,0,0);
+				        hit.collider.gameObject.transform.localPosition = Vector3.zero;
 				        collectObject = hit.collider.gameObject.transform;
 				        Invoke("DestroyNow", 4);
                     }
@@ -304,7 +304,7 @@ public class PlayerScript : MonoBehaviour
 				        s.z *= 0.2f;
 				        hit.collider.gameObject.transform.localScale = s;
 				
-				        hit.collider.gameObject.transform.localPosition = new Vector3(0,0,0);
+				        hit.collider.gameObject.transform.localPosition = Vector3.zero;
 				        collectObject = hit.collider.gameObject.transform;
 				        Invoke("DestroyNow", 4);
 
