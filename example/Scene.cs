@@ -141,7 +141,7 @@ public class Scene
         {
             case "goto":
                 player.transform.position = to - new Vector3(0, 0, 1);
-                gameCamera.transform.localEulerAngles = new Vector3(0, 0, 0);
+                gameCamera.transform.localEulerAngles = Vector3.zero;
                 break;
             case "click":
                 Vector3 gap = to - gameCamera.transform.position;

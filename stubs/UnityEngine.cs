@@ -182,7 +182,7 @@ namespace UnityEngine
             set => angles = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z));
         }
 
-        public Quaternion rotation { set => localEulerAngles = new Vector3(0, 0, 0); }
+        public Quaternion rotation { set => localEulerAngles = Vector3.zero; }
 
         static float Wrap(float a) => (a % 360 + 360) % 360;
 
